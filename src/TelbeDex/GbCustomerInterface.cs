@@ -1,0 +1,5 @@
+using Com.Fenretix;
+
+namespace TelbeDex
+{
+}
