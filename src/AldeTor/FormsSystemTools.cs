@@ -90,7 +90,7 @@ namespace AldeTor
             return result.ToString();
         }
 
-        public static NavigationPage CreateCustomNavigationPage(Page newPage)
+        public static NavigationPage CreateCustomNavigationPage(this Page newPage)
         {
             NavigationPage _masterDetailPlaceHolder = new NavigationPage(newPage);
             _masterDetailPlaceHolder.BarTextColor = Color.Gray;

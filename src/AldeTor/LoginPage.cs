@@ -5,6 +5,7 @@ using Xamarin.Forms;
 using XLabs;
 using XLabs.Forms.Controls;
 using XLabs.Forms;
+using CheckBox = XLabs.Forms.Controls.CheckBox;
 
 using System.Net.Http;
 using System.Net.Http.Headers;

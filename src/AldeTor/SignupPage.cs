@@ -110,7 +110,7 @@ namespace AldeTor
                         cornerRadius = 25;
                         break;
                     }
-                case Device.WinPhone:
+                case "WinPhone":
                     break;
             }
             _button_Signup = new Button

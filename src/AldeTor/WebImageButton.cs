@@ -1,9 +1,18 @@
 using System;
+using Xamarin.Forms;
 
 namespace AldeTor
 {
     public class WebImageButton : XLabs.Forms.Controls.WebImage
     {
+        public WebImageButton()
+        {
+            // A tap on the image is the button's click.
+            var tap = new TapGestureRecognizer();
+            tap.Tapped += FireClicked;
+            GestureRecognizers.Add(tap);
+        }
+
         /// <summary>
         /// The sender argument is ignored; handlers always receive this control.
         /// </summary>

@@ -35,7 +35,7 @@ namespace AlvoTec
                     Padding = new Thickness(0, Device.OnPlatform(20, 0, 0), 0, 0);
                     rad = 25;
                     break;
-                case Xamarin.Forms.Device.WinPhone:
+                case "WinPhone":
                     break;
             }
 
@@ -219,7 +219,7 @@ namespace AlvoTec
 
                     break;
                 // WinPhone sets no content, so the page shows nothing there.
-                case Xamarin.Forms.Device.WinPhone:
+                case "WinPhone":
                     break;
             }
         }

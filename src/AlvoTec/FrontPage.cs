@@ -237,7 +237,7 @@ namespace AlvoTec
 				_menuPageLink.Menu.IsEnabled = false;
 				_refreshView.IsRefreshing = true;
 			});
-			// The sync is repeated until it reports NoError. Any other error code except the login
+			// The sync is repeated until it reports Success. Any other error code except the login
 			// and version cases, or any exception, goes straight into the next pass with no pause.
 			while (true)
 			{
@@ -284,7 +284,7 @@ namespace AlvoTec
 						_isLoadDataFromServerRunning = false;
 						return;
 					}
-					else if (verify_result.error_code != HttpPostErrorCode.NoError)
+					else if (verify_result.error_code != HttpPostErrorCode.Success)
 						continue;
 
 					//---------------------
@@ -329,7 +329,7 @@ namespace AlvoTec
 						//retrieve neighbor friend's order
 						ObjectResult<GbJobStatusGroup> getNeighborFriendOrderResult =
 							_serverInterface.GetJobStatusListOfNeighborFriendByCustomerId(PhoneDataSingletonCustomer.Instance.customer.user_login);
-						if (getNeighborFriendOrderResult.error_code == HttpPostErrorCode.NoError)
+						if (getNeighborFriendOrderResult.error_code == HttpPostErrorCode.Success)
 							PhoneDataSingletonCustomer.Instance.neighborFriendJobStatusGroup = getNeighborFriendOrderResult.value;
 
 						//-------------------------------
@@ -621,7 +621,7 @@ namespace AlvoTec
 						break;
 					case Device.Android:
 						break;
-					case Device.WinPhone:
+					case "WinPhone":
 						break;
 				}
 				// The refresh indicator and the menu are restored only at the end of this update.

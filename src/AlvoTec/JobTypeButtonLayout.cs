@@ -155,7 +155,7 @@ namespace AlvoTec
                 case Device.iOS:
                     this._button.Text = this.jobServiceType.ToString().Replace("_", " ") + " " + text + "             ";
                     break;
-                case Device.WinPhone:
+                case "WinPhone":
                     this._button.Text = this.jobServiceType.ToString().Replace("_", " ") + " " + text;
                     break;
                 // On other platforms the button text is left unchanged.

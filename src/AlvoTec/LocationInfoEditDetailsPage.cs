@@ -74,7 +74,7 @@ namespace AlvoTec
                     // OnTheWay or Started.
                     foreach (EnumJobServiceType tp in Enum.GetValues(typeof(EnumJobServiceType)))
                     {
-                        if (tp == EnumJobServiceType.None)
+                        if (tp == EnumJobServiceType.Unknown)
                         {
                             continue;
                         }
@@ -85,7 +85,7 @@ namespace AlvoTec
 
                         ObjectResult<GbJobStatus> result = customerInter.GetGbJobStatusByServiceOrder(order);
 
-                        if (result.error_code == ErrorCodeEnum.OK)
+                        if (result.error_code == HttpPostErrorCode.Success)
                         {
                             GbJobStatus gbJobStatus = result.value;
 
@@ -171,7 +171,7 @@ namespace AlvoTec
                     ObjectResult<GbLandPropertyGroup> result1 = customerInter.UpdateGbCustomerLandPropertyList(PhoneDataSingletonCustomer.Instance.customer.user_login,
                         PhoneDataSingletonCustomer.Instance.landPropertyGroup);
 
-                    if (result1.error_code != ErrorCodeEnum.OK)
+                    if (result1.error_code != HttpPostErrorCode.Success)
                     {
                         await DisplayAlert("Network failure", "Please make connections to internet, and try again", "OK");
                         return;

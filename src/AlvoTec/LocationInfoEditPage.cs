@@ -547,7 +547,7 @@ namespace AlvoTec
                         await Navigation.PopAsync();
                         break;
                     }
-                case Device.WinPhone:
+                case "WinPhone":
                     {
                         break;
                     }

@@ -29,7 +29,7 @@ namespace AlvoTec
                     IsGestureEnabled = false;
                     IsPresentedChanged += MasterDetailRootPage_IsPresentedChanged;
                     break;
-                case Xamarin.Forms.Device.WinPhone:
+                case "WinPhone":
                     break;
 			}
 			ToolbarItemOrder order = ToolbarItemOrder.Default;
@@ -40,7 +40,7 @@ namespace AlvoTec
 				case Device.Android:
 					order = ToolbarItemOrder.Secondary;
 					break;
-				case Device.WinPhone:
+				case "WinPhone":
 					break;
 			}
 			_toolbarItemWebsite = new ToolbarItem ("Website", "language_icon.png", () => {

@@ -438,7 +438,7 @@ namespace AlvoTec
             Input.servicePricePlanList.Add(plan);
             // The quote is requested for this property only, with the trimmed code sent along.
             var servicePriceResult              = customerInter.GetPriceQuotePlanGroupForLocation(PhoneDataSingletonCustomer.Instance.customer.user_login, Input);
-            if (servicePriceResult.error_code != EnumErrorCode.NoError)
+            if (servicePriceResult.error_code != HttpPostErrorCode.Success)
             {
                 await DisplayAlert("An error occured.", "Try again...", "Ok");
                 return;
@@ -589,7 +589,7 @@ namespace AlvoTec
             jobStatus.price_life.quote.quote_by_height_selected     = height_selected;
             var responseObject                      = customerInter.CreateJobSchedule(PhoneDataSingletonCustomer.Instance.customer.user_login, jobStatus);
             var jobStatusCreated                    = responseObject.value;
-            if (responseObject.error_code == EnumErrorCode.NoError)
+            if (responseObject.error_code == HttpPostErrorCode.Success)
             {
                 // When the call succeeds but returns a message, the job was not accepted. The
                 // message is shown and the page stays open.

@@ -4,6 +4,7 @@ using System;
 using TelbeDex;
 using AldeTor;
 using XLabs.Forms.Controls;
+using CheckBox = XLabs.Forms.Controls.CheckBox;
 using Xamarin.Forms;
 
 #endregion

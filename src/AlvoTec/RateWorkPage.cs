@@ -203,7 +203,7 @@ namespace AlvoTec
                     }
                 };
             break;
-            case Device.WinPhone:
+            case "WinPhone":
                 break;
             }
         }
@@ -262,7 +262,7 @@ namespace AlvoTec
                 // The button group index runs 0 to 4, so this gives a rating of 1 to 5.
                 tmpJobStatus.team_leader.job_rating = _buttonGroupJobRating.SelectedIndex + 1;
                 break;
-            case Device.WinPhone:
+            case "WinPhone":
                 break;
             }
 

@@ -231,7 +231,7 @@ namespace AlvoTec
                 // On iOS the body follows '&' instead of '?'.
                 Device.OpenUri (new System.Uri (string.Format ("mailto:{0}&body={1}", emailAddress, emailBody)));
                 break;
-            case Device.WinPhone:
+            case "WinPhone":
                 break;
             }
         }

@@ -58,7 +58,7 @@ namespace AlvoTec
             // service answers.
             var resultJsonDeserialized = (_gbCustomerInterface.GetJobStatusListByCustomerId(PhoneDataSingletonCustomer.Instance.customer.user_login));
             GbJobStatusGroup gbJobStatusGroup = resultJsonDeserialized.value;
-            int error_code = resultJsonDeserialized.error_code;
+            HttpPostErrorCode error_code = resultJsonDeserialized.error_code;
 
             ScrollView outerLayout = new ScrollView();
 
@@ -99,7 +99,7 @@ namespace AlvoTec
                     contentList.Children.Add(SLabelsFrom);
 
                     //Status and time
-                    if ((s.job_current_status != EnumJobStatusType.None) && (s.job_current_status != EnumJobStatusType.Inactive) && (s.job_current_status != EnumJobStatusType.Canceled))
+                    if ((s.job_current_status != EnumJobStatusType.Unknown) && (s.job_current_status != EnumJobStatusType.Inactive) && (s.job_current_status != EnumJobStatusType.Canceled))
                     {
                         // Converts the status time to device local time. The format uses a 12-hour
                         // clock with no leading zero on the hour and no space before AM/PM.

@@ -272,7 +272,7 @@ namespace AlvoTec
 
             // Progress, provider photos and rating are shown only for active statuses; None,
             // Inactive and Canceled leave the defaults.
-            if (_jobStatus.job_current_status != TelbeDex.EnumJobStatusType.None &&
+            if (_jobStatus.job_current_status != TelbeDex.EnumJobStatusType.Unknown &&
                  _jobStatus.job_current_status != TelbeDex.EnumJobStatusType.Inactive &&
                  _jobStatus.job_current_status != TelbeDex.EnumJobStatusType.Canceled)
             {

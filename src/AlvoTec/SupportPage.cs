@@ -45,7 +45,7 @@ namespace AlvoTec
             // not built until this call returns. The error code is read but never acted on.
             Com.Fenretix.ObjectResult<TelbeDex.GbQuestionAnswerGroup> objResult = customerInter.GetFrequentQuestionListByCustomer(PhoneDataSingletonCustomer.Instance.customer.user_login);
             _frequentQuestionList = objResult.value;
-            Com.Fenretix.ErrorCodeEnum errorCode = objResult.error_code;
+            Com.Fenretix.HttpPostErrorCode errorCode = objResult.error_code;
 
             ScrollView _scrollView;
 
@@ -210,7 +210,7 @@ namespace AlvoTec
             userCustomer.personal_info.name_last = PhoneDataSingletonCustomer.Instance.customer.personal_info.name_last;
 
             var ret = customerInter.PostQuestionToAdmin(userCustomer);
-            if (ret.error_code == Com.Fenretix.ErrorCodeEnum.NOERROR)
+            if (ret.error_code == Com.Fenretix.HttpPostErrorCode.Success)
             {
                 Com.Fenretix.LocaleString localstring_ok = new Com.Fenretix.LocaleString()
                 {

@@ -198,7 +198,7 @@ namespace TelbeDex
                 ObjectResult<GbLandProperty> getSite = new GbServerInterface().GetGbLandPropertyByAddress(landPropertySafeAddress);
                 GbLandProperty site = getSite.value;
 
-                if (getSite.error_code == System.Web.HttpStatusCode.OK)
+                if (getSite.error_code == HttpPostErrorCode.Success)
                 {
                     site_temp = site;
                 }

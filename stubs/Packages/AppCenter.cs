@@ -1,0 +1,27 @@
+// Stand-in for the Microsoft.AppCenter packages (not served here): starting does nothing, and
+// Analytics and Crashes are only named.
+using System;
+
+namespace Microsoft.AppCenter
+{
+    public static class AppCenter
+    {
+        public static void Start(string appSecret, params Type[] services)
+        {
+        }
+    }
+}
+
+namespace Microsoft.AppCenter.Analytics
+{
+    public static class Analytics
+    {
+    }
+}
+
+namespace Microsoft.AppCenter.Crashes
+{
+    public static class Crashes
+    {
+    }
+}
