@@ -1,0 +1,138 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
+using ZalmeRoServer;
+
+namespace ZalmeRo.Tests
+{
+    /// <summary>
+    /// A server stand-in on a free loopback port with a fresh data folder, and a phone storage
+    /// folder; Start runs the app on the phone stand-in, one process a start, driven line by line.
+    /// </summary>
+    public sealed class AppSession : IDisposable
+    {
+        public readonly ServerStandIn Server;
+        public readonly string Storage;
+        readonly StringWriter _serverLog = new StringWriter();
+        Process _phone;
+
+        public AppSession(bool withServer = true)
+        {
+            string root = Path.Combine(Path.GetTempPath(), "zalmero-test-" + Guid.NewGuid().ToString("N"));
+            Storage = Path.Combine(root, "phone");
+            Directory.CreateDirectory(Storage);
+            Server = new ServerStandIn(ServerStandIn.FindFreePort(), Path.Combine(root, "server"));
+            Server.Output = TextWriter.Synchronized(_serverLog);
+            if (withServer)
+            {
+                Server.Start();
+            }
+        }
+
+        /// <summary>
+        /// Keeps the customer as the phone's saved login, as the app writes it.
+        /// </summary>
+        public void SaveLogin(TelbeDex.GbCustomer customer)
+        {
+            using (var file = File.Create(Path.Combine(Storage, "zalmero_customer.txt")))
+            {
+                new System.Xml.Serialization.XmlSerializer(typeof(TelbeDex.GbCustomer)).Serialize(file, customer);
+            }
+        }
+
+        public string ServerLog { get { return _serverLog.ToString(); } }
+
+        /// <summary>
+        /// Starts the app and returns its first screen.
+        /// </summary>
+        public string Start()
+        {
+            Quit();
+            string dll = Path.Combine(AppContext.BaseDirectory.Replace(Path.Combine("tests", "bin"), Path.Combine("stubs", "Phone", "bin")), "ZalmeRoPhone.dll");
+            var info = new ProcessStartInfo("dotnet", "\"" + dll + "\"")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false,
+                StandardOutputEncoding = Encoding.UTF8,
+            };
+            info.Environment["ZALMERO_STORAGE"] = Storage;
+            info.Environment["ZALMERO_SERVER"] = Server.BaseUrl;
+            info.Environment["ZALMERO_POSITION"] = "39.781,-89.651";
+            _phone = Process.Start(info);
+            _phone.ErrorDataReceived += (s, e) => { };
+            _phone.BeginErrorReadLine();
+            return ReadScreen();
+        }
+
+        /// <summary>
+        /// Sends each command and returns the screen after the last one.
+        /// </summary>
+        public string Do(params string[] commands)
+        {
+            string screen = "";
+            foreach (string command in commands)
+            {
+                _phone.StandardInput.WriteLine(command);
+                _phone.StandardInput.Flush();
+                screen = ReadScreen();
+            }
+            return screen;
+        }
+
+        string ReadScreen()
+        {
+            var screen = new StringBuilder();
+            string line;
+            while ((line = _phone.StandardOutput.ReadLine()) != null)
+            {
+                screen.AppendLine(line);
+                if (line == "=== end ===")
+                {
+                    return screen.ToString();
+                }
+            }
+            throw new InvalidOperationException("The phone stand-in ended:\n" + screen);
+        }
+
+        /// <summary>
+        /// The last one-time passcode the server mailed.
+        /// </summary>
+        public string LastPasscode()
+        {
+            MatchCollection mails = Regex.Matches(ServerLog, @"passcode is (\d+)");
+            return mails[mails.Count - 1].Groups[1].Value;
+        }
+
+        public void Quit()
+        {
+            if (_phone == null)
+            {
+                return;
+            }
+            try
+            {
+                _phone.StandardInput.WriteLine("quit");
+                _phone.StandardInput.Close();
+                if (!_phone.WaitForExit(10000))
+                {
+                    _phone.Kill();
+                }
+            }
+            catch (IOException)
+            {
+            }
+            _phone.Dispose();
+            _phone = null;
+        }
+
+        public void Dispose()
+        {
+            Quit();
+            Server.Dispose();
+        }
+    }
+}
