@@ -42,6 +42,47 @@ namespace ZalmeRo.Tests
             }
         }
 
+        /// <summary>
+        /// A customer in the server's records with a property at each address (5000 sq ft yards),
+        /// kept as the phone's saved login.
+        /// </summary>
+        public TelbeDex.GbCustomer SeedCustomer(string email, params string[] addresses)
+        {
+            var customer = new TelbeDex.GbCustomer { user_login = email, email = email, password_hash = "hash-" + email };
+            foreach (string address in addresses)
+            {
+                customer.landPropertySafeAddressList.Add(SeedProperty(address).location.GetSafeAddress());
+            }
+            Server.Store.Save(Store.Customers, email, customer);
+            SaveLogin(customer);
+            return customer;
+        }
+
+        /// <summary>
+        /// A property at "1207 Maple Street, Springfield, IL" and the like: Maple Street numbers
+        /// 1201, 1207, 1213... lie 43 m apart.
+        /// </summary>
+        public TelbeDex.GbLandProperty SeedProperty(string address)
+        {
+            int number = int.Parse(address.Split(' ')[0]);
+            var property = new TelbeDex.GbLandProperty();
+            property.location.address_full = address;
+            property.location.latitude = 39.781;
+            property.location.longitude = -89.651 + (number - 1201) / 6 * 0.0005;
+            property.location.radius_meters = 100;
+            property.job_yard_size.value = 5000;
+            Server.Store.Save(Store.Properties, property.location.GetSafeAddress(), property);
+            return property;
+        }
+
+        public TelbeDex.GbJobStatus SeedJob(string customer, string address, TelbeDex.EnumJobServiceType type, TelbeDex.EnumJobStatusType status)
+        {
+            var job = new TelbeDex.GbJobStatus { job_unique_id = "job-" + Guid.NewGuid().ToString("N"), customer_id = customer, jobServiceType = type, job_current_status = status };
+            job.landPropertySafeAddress = new Com.Fenretix.FenretixLocation { address_full = address }.GetSafeAddress();
+            Server.Store.Save(Store.Jobs, job.job_unique_id, job);
+            return job;
+        }
+
         public string ServerLog { get { return _serverLog.ToString(); } }
 
         /// <summary>
