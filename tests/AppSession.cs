@@ -83,6 +83,18 @@ namespace ZalmeRo.Tests
             return job;
         }
 
+        /// <summary>
+        /// A card on file for the customer, as the payment processor's token would leave it.
+        /// </summary>
+        public void SeedCard(string customer)
+        {
+            var entry = new Com.Fenretix.CreditCardEntry { customer_id = customer, stripeCreditcardTokenId = "tok_test", creditCardNumberLast4Digits = "4242" };
+            entry.creditCard.number = "********4242";
+            entry.creditCard.expire_month = "08";
+            entry.creditCard.expire_year = "2029";
+            Server.Store.Save(Store.Cards, customer, entry);
+        }
+
         public string ServerLog { get { return _serverLog.ToString(); } }
 
         /// <summary>

@@ -55,7 +55,10 @@ namespace ProviderAdmin
             Print("ReportJobAccepted", result, j => j.job_current_status.ToString());
             result = providerInter.ReportJobOnTheWay(login, result.value ?? job, at);
             Print("ReportJobOnTheWay", result, j => j.job_current_status.ToString());
-            result = providerInter.ReportJobPrepared(login, result.value ?? job, at);
+            job = result.value ?? job;
+            job.team_leader.job_before_image_link_list_remote.Add("job_" + job.job_unique_id + "_before_1.jpg");
+            job.team_leader.job_before_image_link_list_remote.Add("job_" + job.job_unique_id + "_before_2.jpg");
+            result = providerInter.ReportJobPrepared(login, job, at);
             Print("ReportJobPrepared", result, j => j.job_current_status.ToString());
             job = result.value ?? job;
             job.team_leader.job_after_image_link_list_remote.Add("job_" + job.job_unique_id + "_after_1.jpg");

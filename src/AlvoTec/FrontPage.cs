@@ -409,13 +409,11 @@ namespace AlvoTec
 							return;
 						}
 					}
-
+				}
 					//Check customer account balance
 					ObjectResult<GbPayment> accoutBalanceResult = _serverInterface.ValidateAccountBalanceByCustomerId(PhoneDataSingletonCustomer.Instance.customer.user_login);
 					var accoutBalance = accoutBalanceResult.value;
 					HttpPostErrorCode accoutBalanceResultErrorCode = accoutBalanceResult.error_code;
-					// The balance check sits inside the job loop, so it runs once for each job in
-					// the list that is not routed to rating.
 					if (accoutBalance.amount > 0m)
 					{
 						String question = "Your account has an outstanding balance of " + accoutBalance.amount.ToString("$0.00") + ". Would you like to pay it now?";
@@ -451,7 +449,6 @@ namespace AlvoTec
 							return;
 						}
 					}
-				}
 
 				//---------------------
 				//Update map
