@@ -379,6 +379,11 @@ namespace ZalmeRoPhone
             {
                 text = new string('*', text.Length);
             }
+            // An empty field shows its placeholder, greyed on a phone, when a label names it.
+            if (text == "" && label != "" && placeholder != "" && placeholder != label)
+            {
+                text = "(" + OneLine(placeholder) + ")";
+            }
             string state = !input.IsEnabled ? ", disabled" : input.IsReadOnly ? ", read-only" : "";
             var item = Add(items, depth, "[" + name + ": " + OneLine(text) + state + "]", input, null, label, placeholder);
             item.Kind = ItemKind.Field;
