@@ -15,15 +15,16 @@ namespace ZalmeRo.Tests
     {
         public readonly ServerStandIn Server;
         public readonly string Storage;
+        readonly string _root;
         readonly StringWriter _serverLog = new StringWriter();
         Process _phone;
 
         public AppSession(bool withServer = true)
         {
-            string root = Path.Combine(Path.GetTempPath(), "zalmero-test-" + Guid.NewGuid().ToString("N"));
-            Storage = Path.Combine(root, "phone");
+            _root = Path.Combine(Path.GetTempPath(), "zalmero-test-" + Guid.NewGuid().ToString("N"));
+            Storage = Path.Combine(_root, "phone");
             Directory.CreateDirectory(Storage);
-            Server = new ServerStandIn(ServerStandIn.FindFreePort(), Path.Combine(root, "server"));
+            Server = new ServerStandIn(ServerStandIn.FindFreePort(), Path.Combine(_root, "server"));
             Server.Output = TextWriter.Synchronized(_serverLog);
             if (withServer)
             {
@@ -186,6 +187,7 @@ namespace ZalmeRo.Tests
         {
             Quit();
             Server.Dispose();
+            Directory.Delete(_root, true);
         }
     }
 }
