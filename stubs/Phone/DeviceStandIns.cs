@@ -14,18 +14,10 @@ namespace ZalmeRoPhone
         public const int ScreenWidth = 1080;
         public const int ScreenHeight = 1920;
 
+        /// <summary>The same folder as PCLStorage's local storage (the setting ZALMERO_STORAGE).</summary>
         public static string StorageFolder
         {
-            get
-            {
-                string folder = Environment.GetEnvironmentVariable("ZALMERO_STORAGE");
-                if (string.IsNullOrWhiteSpace(folder))
-                {
-                    folder = Path.Combine(Path.GetTempPath(), "zalmero-phone");
-                }
-                Directory.CreateDirectory(folder);
-                return folder;
-            }
+            get { return PCLStorage.FileSystem.Current.LocalStorage.Path; }
         }
 
         public void ResaveImageWithResizeRotate(string fileNameSrc, int width, int height, string fileNameDst)

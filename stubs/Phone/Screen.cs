@@ -302,29 +302,13 @@ namespace ZalmeRoPhone
                 case Xamarin.Forms.Button button:
                     {
                         string text = !string.IsNullOrWhiteSpace(button.Text) ? button.Text : ImageName(button.ImageSource);
-                        Add(items, depth, Button(text, button.IsEnabled), button, () =>
-                        {
-                            if (!button.IsEnabled) return "disabled";
-                            var controller = (IButtonController)button;
-                            controller.SendPressed();
-                            controller.SendReleased();
-                            controller.SendClicked();
-                            return null;
-                        }, text);
+                        Add(items, depth, Button(text, button.IsEnabled), button, () => Press(button, button), text);
                         return;
                     }
                 case ImageButton button:
                     {
                         string text = ImageName(button.Source);
-                        Add(items, depth, Button(text, button.IsEnabled), button, () =>
-                        {
-                            if (!button.IsEnabled) return "disabled";
-                            var controller = (IButtonController)button;
-                            controller.SendPressed();
-                            controller.SendReleased();
-                            controller.SendClicked();
-                            return null;
-                        }, text, System.IO.Path.GetFileNameWithoutExtension(text));
+                        Add(items, depth, Button(text, button.IsEnabled), button, () => Press(button, button), text, System.IO.Path.GetFileNameWithoutExtension(text));
                         return;
                     }
                 case Image image:
@@ -350,6 +334,16 @@ namespace ZalmeRoPhone
             {
                 Walk(child, childDepth, tapOwner, items);
             }
+        }
+
+        /// <summary>A finger's press, release and click on a button or image button.</summary>
+        static string Press(VisualElement view, IButtonController controller)
+        {
+            if (!view.IsEnabled) return "disabled";
+            controller.SendPressed();
+            controller.SendReleased();
+            controller.SendClicked();
+            return null;
         }
 
         static void WalkField(InputView input, int depth, List<ScreenItem> items)
