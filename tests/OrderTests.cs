@@ -107,19 +107,33 @@ namespace ZalmeRo.Tests
             using (var session = new AppSession())
             {
                 session.SeedCustomer("ann@example.com", Maple1207, Maple1213);
-                session.SeedJob("ann@example.com", Maple1207, EnumJobServiceType.Mowing_X, EnumJobStatusType.Requested);
-                session.SeedJob("ann@example.com", Maple1213, EnumJobServiceType.Leaf_Blowing, EnumJobStatusType.Assigned);
+                session.SeedCard("ann@example.com");
+                FenretixServerInterface.SetServerAddress(session.Server.BaseUrl, ServerInfo.App_Name);
+                new GbProviderInterface().RegisterGbProvider(new GbProvider { user_login = "pat@example.com" });
+                // The provider's Leaf Blowing is rated 3 and 5; the live job shows the mean.
+                foreach (var (status, rating) in new[] { (EnumJobStatusType.Completed, 3), (EnumJobStatusType.Completed, 5), (EnumJobStatusType.Assigned, 0) })
+                {
+                    GbJobStatus job = session.SeedJob("ann@example.com", Maple1213, EnumJobServiceType.Leaf_Blowing, status);
+                    job.team_leader.provider_id = "pat@example.com";
+                    session.Server.Store.Save(ZalmeRoServer.Store.Jobs, job.job_unique_id, job);
+                    job.team_leader.job_rating = rating;
+                    if (rating > 0) new GbCustomerInterface().RateTheJob("ann@example.com", job);
+                }
                 session.Start();
+                OpenMowingOrder(session);
+                session.Do("tap Tall", "answer No");
 
                 string screen = session.Do("menu", "tap Status");
                 Assert.Contains("page: StatusAllPage", screen);
                 Assert.Contains(Maple1207, screen);
                 Assert.Contains(Maple1213, screen);
+                Assert.Contains("Rating 4.0", screen);
 
                 session.Do("back", "menu");
                 screen = session.Do("tap History");
                 Assert.Contains("Mowing_X", screen);
                 Assert.Contains("Leaf_Blowing", screen);
+                Assert.Contains("Quote: $44.00 Price: $44.00", screen);
             }
         }
 
@@ -138,6 +152,7 @@ namespace ZalmeRo.Tests
                 string screen = session.Do("pull");
                 Assert.Contains("page: RateWorkPage", screen);
                 Assert.Contains("/Images/after_1.jpg>", screen);
+                Assert.Contains("Price: $40.00", screen);
                 session.Do("tap o");
                 screen = session.Do("tap Rate The Work");
                 Assert.Equal(5, Jobs(session).Single().team_leader.job_rating);

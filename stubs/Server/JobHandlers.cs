@@ -115,13 +115,28 @@ namespace ZalmeRoServer
         }
 
         /// <summary>
-        /// The price starts as the quote. The quote counted this customer as one more neighbour
-        /// order (CalculateQuote) and CalculatePrice adds none, so the price counts it.
+        /// Once ordered, the customer is counted among the neighbour orders and the quote is
+        /// worked out again for the chosen height (CalculateQuoteAfterOrder); the price and the
+        /// cost start as that quote.
         /// </summary>
-        static void CopyQuoteToPrice(GbServicePriceLife life)
+        static void PriceTheOrder(GbServicePriceLife life)
         {
+            life.quote.neighbor_order_counts += 1;
+            life.CalculateQuoteAfterOrder();
             life.price = Store.Clone(life.quote);
-            life.price.neighbor_order_counts += 1;
+            life.cost = Store.Clone(life.quote);
+        }
+
+        /// <summary>
+        /// When the work is completed: the final price, with the customer's referral credit, and
+        /// the provider's cost. Rating charges that price.
+        /// </summary>
+        void PriceTheWork(GbJobStatus job)
+        {
+            var customer = Store.Load<GbCustomer>(Store.Customers, job.customer_id);
+            job.price_life.price.customer_referral_credit_total = customer != null ? customer.creditBalanceInDollar : 0;
+            job.price_life.CalculatePrice();
+            job.price_life.CalculateCost();
         }
 
         // ---------------------------------------------------------------- customer side
@@ -145,8 +160,7 @@ namespace ZalmeRoServer
             sent.job_canceled = DateTime.MinValue;
             sent.team_leader = new GbJobStatusForTeamMember();
             sent.price_life = sent.price_life ?? new GbServicePriceLife();
-            CopyQuoteToPrice(sent.price_life);
-            sent.price_life.cost = Store.Clone(sent.price_life.quote);
+            PriceTheOrder(sent.price_life);
             SaveJob(sent);
             return Succeed(sent, "Your order has been received.");
         }
@@ -196,18 +210,14 @@ namespace ZalmeRoServer
             job.team_leader.job_rated_time = now;
 
             GbServicePriceLife life = job.price_life;
-            if (string.IsNullOrEmpty(life.price.job_service_type)) CopyQuoteToPrice(life);
-            if (string.IsNullOrEmpty(life.cost.job_service_type)) life.cost = Store.Clone(life.quote);
             var customer = Store.Load<GbCustomer>(Store.Customers, login);
-            life.price.customer_referral_credit_total = customer != null ? customer.creditBalanceInDollar : 0;
-            life.CalculatePrice();
-            life.CalculateCost();
             if (customer != null && life.price.referral_credit_applied.value > 0)
             {
                 customer.creditBalanceInDollar -= life.price.referral_credit_applied.value;
                 Store.Save(Store.Customers, login, customer);
             }
             SaveJob(job);
+            RateTheProvider(job);
 
             string what = job.jobServiceType.ToString().Replace("_", " ") + " at " + job.landPropertySafeAddress.Replace("_", " ") +
                 " on " + SystemCrossTools.GetDateUSAString(CompletedTime(job));
@@ -230,6 +240,20 @@ namespace ZalmeRoServer
             return Succeed(charge, "Thank you for rating the work.");
         }
 
+        /// <summary>
+        /// The provider's rating for the job's service: the mean of the ratings of that provider's
+        /// rated jobs of that service.
+        /// </summary>
+        void RateTheProvider(GbJobStatus job)
+        {
+            var provider = Store.Load<GbProvider>(Store.Providers, job.team_leader.provider_id);
+            if (provider == null || provider.GetJobTypeQualified(job.jobServiceType) == null) return;
+            provider.GetJobTypeQualified(job.jobServiceType).jobTypeWorkRating = AllJobs()
+                .Where(j => j.team_leader.provider_id == provider.user_login && j.jobServiceType == job.jobServiceType && IsRated(j))
+                .Average(j => (double)j.team_leader.job_rating);
+            Store.Save(Store.Providers, provider.user_login, provider);
+        }
+
         // ---------------------------------------------------------------- provider side
 
         object Report(GbJobStatus sent, string sender, EnumJobStatusType status)
@@ -248,7 +272,7 @@ namespace ZalmeRoServer
         /// Sets the job's status and the team leader's time and location for that stage, and keeps
         /// the photos and notes the provider sent.
         /// </summary>
-        static void SetStatus(GbJobStatus job, GbJobStatusForTeamMember sent, EnumJobStatusType status)
+        void SetStatus(GbJobStatus job, GbJobStatusForTeamMember sent, EnumJobStatusType status)
         {
             DateTime now = DateTime.Now;
             GbJobStatusForTeamMember t = job.team_leader;
@@ -259,7 +283,7 @@ namespace ZalmeRoServer
                 case EnumJobStatusType.Accepted: t.job_accepted_time = now; t.job_accepted_location = sent.job_accepted_location ?? new LatLng(); break;
                 case EnumJobStatusType.OnTheWay: t.job_ontheway_time = now; t.job_ontheway_location = sent.job_ontheway_location ?? new LatLng(); break;
                 case EnumJobStatusType.Started: t.job_started_time = now; t.job_started_location = sent.job_started_location ?? new LatLng(); break;
-                case EnumJobStatusType.Completed: t.job_completed_time = now; t.job_completed_location = sent.job_completed_location ?? new LatLng(); break;
+                case EnumJobStatusType.Completed: t.job_completed_time = now; t.job_completed_location = sent.job_completed_location ?? new LatLng(); PriceTheWork(job); break;
             }
             if (sent.estimated_job_hours > 0) t.estimated_job_hours = sent.estimated_job_hours;
             t.provider_boot_image_file_name = Keep(t.provider_boot_image_file_name, sent.provider_boot_image_file_name);
@@ -363,11 +387,9 @@ namespace ZalmeRoServer
             string login = Login(sent.user_login);
             var stored = Store.Load<GbProvider>(Store.Providers, login);
             if (stored == null) return NoAccount<GbProvider>("No account is registered with " + sent.user_login + ".");
-            stored.job_type_mower_x = sent.job_type_mower_x ?? stored.job_type_mower_x;
-            stored.job_type_lawn_mower = sent.job_type_lawn_mower ?? stored.job_type_lawn_mower;
-            stored.job_type_leaf_blower = sent.job_type_leaf_blower ?? stored.job_type_leaf_blower;
-            stored.job_type_snow_plower = sent.job_type_snow_plower ?? stored.job_type_snow_plower;
-            stored.job_type_driveway_coater = sent.job_type_driveway_coater ?? stored.job_type_driveway_coater;
+            // The approval only: the ratings come from the customers.
+            foreach (var type in ServiceTypes)
+                stored.GetJobTypeQualified(type).jobTypeApproved = sent.GetJobTypeQualified(type).jobTypeApproved;
             Store.Save(Store.Providers, login, stored);
             return Succeed(stored, "The job type approvals have been saved.");
         }
