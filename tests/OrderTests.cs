@@ -138,6 +138,26 @@ namespace ZalmeRo.Tests
         }
 
         [Fact]
+        public void ProvidersGetTheOtherProvidersTheDefaultRatesAndTheirOwnQuestions()
+        {
+            using (var session = new AppSession())
+            {
+                FenretixServerInterface.SetServerAddress(session.Server.BaseUrl, ServerInfo.App_Name);
+                var providerInter = new GbProviderInterface();
+                foreach (string login in new[] { "pat@example.com", "kim@example.com" })
+                    providerInter.RegisterGbProvider(new GbProvider { user_login = login });
+                ProviderGroup others = providerInter.GetProviderList("pat@example.com", new FenretixLocation()).value;
+                Assert.Equal("kim@example.com", others.providerList.Single().user_login);
+                Assert.Equal("kim@example.com", providerInter.SelectProviderListForWork("pat@example.com", others).value.providerList.Single().user_login);
+
+                GbServicePriceRateRangeTable rates = providerInter.GetGbDefaultServicePriceRatePlan("default").value;
+                Assert.Equal(0.008m, rates.servicePriceList.Single(r => r.job_service_type == "Mowing_X").area_price_rate_3[0].value);
+                Assert.Contains(providerInter.GetFrequentQuestionListByProvider("pat@example.com").value.frquentQuestionList,
+                    q => q.question.english == "Can I give up a job?");
+            }
+        }
+
+        [Fact]
         public void CompletedWorkIsRatedAndItsChargeAskedFor()
         {
             using (var session = new AppSession())

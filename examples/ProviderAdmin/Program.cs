@@ -2,6 +2,7 @@
 // GbAdminInterface, against the server named by ZALMERO_SERVER (the server stand-in by default).
 // Usage: dotnet run --project examples/ProviderAdmin [provider-email]
 using System;
+using System.Linq;
 using Com.Fenretix;
 using TelbeDex;
 
@@ -35,7 +36,8 @@ namespace ProviderAdmin
             }
             Print("RegisterGbProvider", providerInter.RegisterGbProvider(provider), p => p.user_login);
             Print("ValidateGbProvider", providerInter.ValidateGbProvider(provider), p => p.user_login);
-            Print("UpdateGbProviderJobTypeApprove", adminInter.UpdateGbProviderJobTypeApprove(provider), p => "approved for mowing, leaves and snow");
+            Print("UpdateGbProviderJobTypeApprove", adminInter.UpdateGbProviderJobTypeApprove(provider), p => "approved for " +
+                string.Join(", ", Enum.GetValues<EnumJobServiceType>().Where(t => p.GetJobTypeQualified(t) != null && p.GetJobTypeQualified(t).jobTypeApproved)));
             Print("AssignJobsToProviders", adminInter.AssignJobsToProviders(), c => c.success_message.english);
 
             var here = new FenretixLocation();

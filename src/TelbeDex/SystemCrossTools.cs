@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Com.Fenretix;
 
@@ -54,6 +55,7 @@ namespace TelbeDex
 
     public class GbServicePriceRateRangeTable : FenretixMessageHead
     {
+        public List<GbServicePrice> servicePriceList = new List<GbServicePrice>();
     }
 
     public class GbAdminCommandToServer : FenretixMessageHead

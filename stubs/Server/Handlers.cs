@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using Com.Fenretix;
+using Newtonsoft.Json;
 using TelbeDex;
 
 namespace ZalmeRoServer
@@ -64,7 +65,7 @@ namespace ZalmeRoServer
 
             // Shipped questions
             On<string>("GetFrequentQuestionListByCustomer", (id, s) => ShippedData<GbQuestionAnswerGroup>("frequent_questions.xml"));
-            On<string>("GetFrequentQuestionListByProvider", (id, s) => ShippedData<GbQuestionAnswerGroup>("frequent_questions.xml"));
+            On<string>("GetFrequentQuestionListByProvider", (id, s) => ShippedData<GbQuestionAnswerGroup>("provider_frequent_questions.xml"));
             On<string>("GetNewApplicantQuestionnaire", (id, s) => ShippedData<GbQuestionAnswerGroup>("applicant_questionnaire.xml"));
 
             // Kept as sent and returned
@@ -73,8 +74,13 @@ namespace ZalmeRoServer
             On<GbFirebasePushMessage>("AcknowledgeFirebaseMessage", (m, s) => KeepAsSent(Store.Firebase, "ack", m));
             On<User>("PostQuestionToAdmin", (u, s) => KeepAsSent(Store.Questions, "question", u));
             On<GbReferral>("SendReferral", SendReferral);
-            On<string>("GetGbDefaultServicePriceRatePlan", (id, s) => new GbServicePriceRateRangeTable());
-            On<FenretixLocation>("GetProviderList", (l, s) => Store.Load<ProviderGroup>(Store.ProviderLists, Login(s)) ?? new ProviderGroup());
+            On<string>("GetGbDefaultServicePriceRatePlan", (id, s) => ShippedData<GbServicePriceRateRangeTable>("price_rates.xml"));
+            // The other registered providers, as the Provider part of their records.
+            On<FenretixLocation>("GetProviderList", (l, s) => new ProviderGroup
+            {
+                providerList = Store.All<GbProvider>(Store.Providers).Where(p => p.user_login != Login(s))
+                    .Select(p => JsonConvert.DeserializeObject<Provider>(JsonConvert.SerializeObject(p))).ToList(),
+            });
             On<ProviderGroup>("SelectProviderListForWork", (g, s) => { Store.Save(Store.ProviderLists, Login(s), g); return g; });
 
             RegisterJobTitles();
@@ -333,7 +339,7 @@ namespace ZalmeRoServer
         {
             string login = Login(sender);
             var customer = Store.Load<GbCustomer>(Store.Customers, login);
-            var rates = ShippedData<PriceRateTable>("price_rates.xml");
+            var rates = ShippedData<GbServicePriceRateRangeTable>("price_rates.xml");
             var jobs = Store.All<GbJobStatus>(Store.Jobs);
             var properties = PropertiesByAddress();
             DateTime now = DateTime.Now;
@@ -455,15 +461,6 @@ namespace ZalmeRoServer
         }
 
         const decimal ReferralCredit = 10m;
-    }
-
-    /// <summary>
-    /// price_rates.xml: one GbServicePrice per service type with its rates, whether it is offered
-    /// and the pop-up message when it is not.
-    /// </summary>
-    public class PriceRateTable
-    {
-        public List<GbServicePrice> servicePriceList = new List<GbServicePrice>();
     }
 
     /// <summary>

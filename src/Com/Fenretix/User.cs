@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Com.Fenretix
 {
@@ -42,5 +43,6 @@ namespace Com.Fenretix
 
     public class ProviderGroup : FenretixMessageHead
     {
+        public List<Provider> providerList = new List<Provider>();
     }
 }
