@@ -99,9 +99,9 @@ namespace ZalmeRo.Tests
         public string ServerLog { get { return _serverLog.ToString(); } }
 
         /// <summary>
-        /// Starts the app and returns its first screen.
+        /// Starts the app (on a phone in the given language, US English by default) and returns its first screen.
         /// </summary>
-        public string Start()
+        public string Start(string language = null)
         {
             Quit();
             string dll = Path.Combine(AppContext.BaseDirectory.Replace(Path.Combine("tests", "bin"), Path.Combine("stubs", "Phone", "bin")), "ZalmeRoPhone.dll");
@@ -116,6 +116,7 @@ namespace ZalmeRo.Tests
             info.Environment["ZALMERO_STORAGE"] = Storage;
             info.Environment["ZALMERO_SERVER"] = Server.BaseUrl;
             info.Environment["ZALMERO_POSITION"] = "39.781,-89.651";
+            info.Environment["ZALMERO_LANGUAGE"] = language ?? "";
             _phone = Process.Start(info);
             _phone.ErrorDataReceived += (s, e) => { };
             _phone.BeginErrorReadLine();

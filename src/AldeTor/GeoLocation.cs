@@ -37,12 +37,13 @@ namespace AldeTor
         private static volatile GeoCurrentLocationSingleton instance;
         private static object syncRoot = new Object();
         private volatile GeoLocation _current_location = new GeoLocation(0, 0);
+        private readonly object _current_location_lock = new object();
         private bool _isThreadRunning = false;
         private volatile bool _isUpdated = false;
 
         public void SetDefaultLocation(GeoLocation location)
         {
-            lock (_current_location)
+            lock (_current_location_lock)
             {
                 _current_location = new GeoLocation(location.latitude, location.longitude);
             }
@@ -52,7 +53,7 @@ namespace AldeTor
         {
             get
             {
-                lock (_current_location)
+                lock (_current_location_lock)
                 {
                     return new GeoLocation(_current_location.latitude, _current_location.longitude);
                 }
@@ -103,7 +104,7 @@ namespace AldeTor
                 try
                 {
                     var position = await locator.GetPositionAsync(new TimeSpan(0, 0, 30));
-                    lock (_current_location)
+                    lock (_current_location_lock)
                     {
                         _current_location = new GeoLocation(position.Latitude, position.Longitude);
                     }

@@ -196,7 +196,7 @@ namespace AldeTor
             signup.spanish = "Regístrate";
             LocaleString signin = new LocaleString();
             signin.english = "Sign In";
-            signin.spanish = "Registrarse";
+            signin.spanish = "Iniciar sesión";
             LocaleString forgotpassword = new LocaleString();
             forgotpassword.english = "Forgot Password";
             forgotpassword.spanish = "Se te olvidó tu contraseña";

@@ -31,7 +31,7 @@ namespace AldeTor
 
             _editorTermsText.Focused += _editorTermsText_Focused;
 
-            Com.Fenretix.LocaleString buttonText07 = new Com.Fenretix.LocaleString { english = "Close", spanish = "Cerca" };
+            Com.Fenretix.LocaleString buttonText07 = new Com.Fenretix.LocaleString { english = "Close", spanish = "Cerrar" };
 
             _button_Cancel = new Button
             {

@@ -62,9 +62,7 @@ namespace TelbeDex
 
         public virtual ObjectResult<GbSurveyor> UpdateGbSurveyorProfile(GbSurveyor update_surveyor)
         {
-            // This surveyor update is posted under the provider profile title, so the server
-            // handles it with that message name.
-            String messageTitle = "UpdateGbProviderProfile";
+            String messageTitle = "UpdateGbSurveyorProfile";
 
             return PostFenretixMessage<GbSurveyor, GbSurveyor>(messageTitle, _sender_id, update_surveyor);
         }

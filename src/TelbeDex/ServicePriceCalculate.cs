@@ -263,6 +263,8 @@ namespace TelbeDex
 
                     price -= referral_credit_applied.value;
                 }
+                else
+                    referral_credit_applied.value = decimal.Zero;
 
                 // Prevent the IPad crush
                 if (price < decimal.Zero)

@@ -30,8 +30,9 @@ namespace ZalmeRoPhone
         /// </summary>
         public static int Run(TextReader input, TextWriter output)
         {
-            // The phone's language: US English.
-            var culture = new CultureInfo("en-US");
+            // The phone's language: ZALMERO_LANGUAGE, US English when unset.
+            string language = Environment.GetEnvironmentVariable("ZALMERO_LANGUAGE");
+            var culture = new CultureInfo(string.IsNullOrWhiteSpace(language) ? "en-US" : language);
             CultureInfo.DefaultThreadCurrentCulture = culture;
             CultureInfo.DefaultThreadCurrentUICulture = culture;
             CultureInfo.CurrentCulture = culture;

@@ -7,7 +7,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
-using System.Xml;
 using System.Xml.Serialization;
 
 namespace ZalmeRoServer
@@ -154,11 +153,6 @@ namespace ZalmeRoServer
             object input;
             try
             {
-                // A title may take a second body type, told apart by the root element
-                // (UpdateGbProviderProfile is also posted with a GbSurveyor).
-                Handlers.Route other;
-                if (_handlers.Routes.TryGetValue(title + "#" + RootName(body), out other))
-                    route = other;
                 using (var reader = new StringReader(body))
                     input = new XmlSerializer(route.Input).Deserialize(reader);
             }
@@ -176,15 +170,6 @@ namespace ZalmeRoServer
                 result = route.Run(input, sender);
             }
             Reply(context, 200, "application/xml; charset=utf-8", Store.ToXml(result, result.GetType()));
-        }
-
-        static string RootName(string xml)
-        {
-            using (var reader = XmlReader.Create(new StringReader(xml)))
-            {
-                reader.MoveToContent();
-                return reader.LocalName;
-            }
         }
 
         void ServeText(HttpListenerContext context, string name)
