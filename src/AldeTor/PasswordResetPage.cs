@@ -25,7 +25,6 @@ namespace AldeTor
         /// every OnAppearing, so a later change shows the next time the page appears.
         /// </summary>
         public string _user_login = "unknown";
-        public string _passcode = "unknown";
 
         public PasswordResetPage()
         {

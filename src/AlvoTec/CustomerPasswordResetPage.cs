@@ -17,10 +17,6 @@ namespace AlvoTec
 
         private async void _button_Submit_ClickedAsync(object sender, EventArgs e)
         {
-			if(_passcode != _editorPasscode.Text){
-                await DisplayAlert("One-time Passcode", "Incorrect passcode", "Ok");
-                return;
-            }
             if (!System.Text.RegularExpressions.Regex.IsMatch(_editorPassword.Text, "[a-zA-Z]")
                || !System.Text.RegularExpressions.Regex.IsMatch(_editorPassword.Text, "[0-9]"))
             {

@@ -49,7 +49,7 @@ namespace ZalmeRoServer
             On<string>("GetGbSurveyorById", (id, s) => GetById<GbSurveyor>(Store.Surveyors, id));
             On<GbCustomer>("UpdateGbCustomerProfile", (c, s) => UpdateCustomerProfile(c));
             On<GbProvider>("UpdateGbProviderProfile", (p, s) => UpdateProviderProfile(p));
-            On<GbSurveyor>("UpdateGbProviderProfile#GbSurveyor", (p, s) => UpdateSurveyorProfile(p));
+            On<GbSurveyor>("UpdateGbSurveyorProfile", (p, s) => UpdateSurveyorProfile(p));
             On<string>("RequestPasswordResetByCustomerId", (id, s) => RequestPasswordReset<GbCustomer>(Store.Customers, id));
             On<string>("RequestPasswordResetByProviderId", (id, s) => RequestPasswordReset<GbProvider>(Store.Providers, id));
             On<string>("RequestPasswordResetBySurveyorId", (id, s) => RequestPasswordReset<GbSurveyor>(Store.Surveyors, id));
@@ -259,10 +259,10 @@ namespace ZalmeRoServer
             if (stored == null) return NoAccount<T>("No account is registered with " + id + ".");
             string passcode = RandomNumberGenerator.GetInt32(1000000).ToString("D6");
             Store.Save(Store.Passcodes, kind + "_" + login, passcode);
-            Mail(string.IsNullOrEmpty(stored.email) ? login : stored.email, "your one-time passcode is " + passcode);
-            stored.extra_key = PasscodeKey;
-            stored.extra_value = passcode;
-            return stored;
+            string to = string.IsNullOrEmpty(stored.email) ? login : stored.email;
+            Mail(to, "your one-time passcode is " + passcode);
+            // The passcode goes by mail only; the reply names the account and carries no secret.
+            return Succeed(new T { user_login = login }, "A passcode was sent to " + to + ".");
         }
 
         object ResetPassword<T>(string kind, T sent, Action<T, T> setSecret) where T : User, new()
