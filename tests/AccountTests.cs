@@ -1,4 +1,5 @@
 using System.IO;
+using Com.Fenretix;
 using FenretixCommon.Forms;
 using TelbeDex;
 using Xunit;
@@ -37,9 +38,15 @@ namespace ZalmeRo.Tests
                 session.Do("answer Ok", "type Email ann@example.com", "type Email Again ann@example.com");
                 Assert.Contains("A passcode was sent to ann@example.com", session.Do("tap Signup"));
                 Assert.Contains("MAIL to ann@example.com", session.ServerLog);
+                // The passcode goes by mail only, never in the reply, and the server checks it.
+                FenretixServerInterface.SetServerAddress(session.Server.BaseUrl, ServerInfo.App_Name);
+                GbCustomer reply = new GbCustomerInterface().RequestPasswordResetByCustomerId("ann@example.com").value;
+                Assert.Equal("ann@example.com", reply.user_login);
+                Assert.DoesNotContain(session.LastPasscode(), FenretixServerInterface.ToXml(reply));
+                Assert.Equal("", reply.password_hash);
 
                 session.Do("type passcode 1" + session.LastPasscode(), "type New password abc12345");
-                Assert.Contains("Incorrect passcode", session.Do("tap Submit"));
+                Assert.Contains("The one-time passcode is not valid.", session.Do("tap Submit"));
                 session.Do("answer Ok", "type passcode " + session.LastPasscode(), "type New password abcdefgh");
                 Assert.Contains("Enter at least 1 number and 1 letter", session.Do("tap Submit"));
                 session.Do("answer Ok", "type New password abc123");
@@ -60,6 +67,12 @@ namespace ZalmeRo.Tests
             using (var session = new AppSession())
             {
                 Register(session, "bob@example.com", "bobpass77");
+                // On a Spanish phone, signing in does not read as signing up.
+                session.Start("es-ES");
+                string spanish = session.Do("tap Sign In");
+                Assert.Contains("(Iniciar sesión)", spanish);
+                Assert.Contains("(Regístrate)", spanish);
+
                 session.Start();
                 session.Do("tap Sign In", "tap Tab to Agree");
 

@@ -43,7 +43,10 @@ namespace ZalmeRo.Tests
                 Assert.InRange(property.job_yard_size.value, 15000m, 15800m);
                 Assert.Equal(YesNoAnswerEnum.Yes, property.job_area_fence_by_customer);
                 Assert.Contains("(Mowing X " + Price(property.job_yard_size.value, 0.008m) + ")", screen);
-                Assert.Contains("page: CustomerLoginPage", session.Do("tap Mowing X"));
+                // With no server, a refresh ends with a message.
+                session.Server.Stop();
+                Assert.Contains("alert: Network disconnected", session.Do("pull"));
+                Assert.Contains("page: CustomerLoginPage", session.Do("answer Ok", "tap Mowing X"));
             }
         }
 
@@ -115,6 +118,12 @@ namespace ZalmeRo.Tests
                 int quotes = session.ServerLog.Split("GetPriceQuotePlanGroupForLocation").Length;
                 Assert.Contains("(Mowing X $40.00)", session.Do("pull"));
                 Assert.True(session.ServerLog.Split("GetPriceQuotePlanGroupForLocation").Length > quotes);
+
+                // With no server the load ends with a message, and a later pull loads again.
+                session.Server.Stop();
+                Assert.Contains("alert: Network disconnected", session.Do("pull"));
+                session.Server.Start();
+                Assert.Contains("(Mowing X $40.00)", session.Do("answer Ok", "pull"));
             }
         }
     }

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using TelbeDex;
 using Xunit;
 
@@ -55,6 +56,11 @@ namespace ZalmeRo.Tests
                 session.Do("back");
                 string terms = File.ReadAllText(Path.Combine(session.Server.ShippedDataFolder, "customer_term_conditions.txt"));
                 Assert.Contains(terms.Split('\n')[0].Trim(), session.Do("tap Terms and Conditions"));
+
+                session.Server.Stop();
+                screen = session.Do("back", "tap Terms and Conditions");
+                Assert.Contains("page: ProfilePage", screen);
+                Assert.Contains("alert: Network disconnected", screen);
             }
         }
 
@@ -87,7 +93,8 @@ namespace ZalmeRo.Tests
                 Assert.Contains("Credit: $10.00", screen);
                 screen = session.Do("tap Send Email");
                 Assert.Contains("opened: mailto:", screen);
-                Assert.Contains("Please enter: ZREVE123 in Promotion Code", screen);
+                string opened = screen.Split('\n').Single(line => line.StartsWith("opened: mailto:?body="));
+                Assert.Contains("Please enter: ZREVE123\r\n\r\nin Promotion Code", System.Uri.UnescapeDataString(opened));
             }
         }
 
@@ -106,6 +113,13 @@ namespace ZalmeRo.Tests
                 var question = Assert.Single(session.Server.Store.All<Com.Fenretix.User>(ZalmeRoServer.Store.Questions));
                 Assert.StartsWith("Please mow on Fridays.", question.extra_value);
                 Assert.Contains("Prefered contact by Email", question.extra_value);
+
+                // With no server the page still opens, without the questions.
+                session.Server.Stop();
+                session.Do("tap Close", "answer Ok", "menu");
+                screen = session.Do("tap Support");
+                Assert.Contains("(Call Me At 2175550101)", screen);
+                Assert.DoesNotContain("How is my price calculated?", screen);
             }
         }
 

@@ -76,6 +76,10 @@ namespace ZalmeRo.Tests
                 GbJobStatus job = Jobs(session).Single();
                 Assert.Equal(EnumJobStatusType.Requested, job.job_current_status);
                 Assert.Equal(0.1m, job.price_life.quote.promotion_discount_rate.value);
+
+                session.Do("tap Lawn Mowing");
+                session.Server.Stop();
+                Assert.Contains("An error occured, please try it again later", session.Do("tap Normal"));
             }
         }
 
@@ -98,6 +102,16 @@ namespace ZalmeRo.Tests
                 job = session.SeedJob("ann@example.com", Maple1207, EnumJobServiceType.Mowing_X, EnumJobStatusType.Accepted);
                 session.Do("pull", "tap Mowing X");
                 Assert.Contains("Work in in progress, it can't be canceled.", session.Do("tap menu_3dots"));
+
+                // Accepted after the page showed it: the refusal is told on the status page.
+                job = session.SeedJob("ann@example.com", Maple1207, EnumJobServiceType.Leaf_Blowing, EnumJobStatusType.Requested);
+                session.Do("answer Ok", "tap ic_back", "pull", "tap Leaf Blowing");
+                job.job_current_status = EnumJobStatusType.Accepted;
+                session.Server.Store.Save(ZalmeRoServer.Store.Jobs, job.job_unique_id, job);
+                session.Do("tap menu_3dots", "answer Cancel Order");
+                screen = session.Do("answer Yes");
+                Assert.Contains("page: StatusPage", screen);
+                Assert.Contains("The work has already been accepted and can't be canceled.", screen);
             }
         }
 
@@ -134,6 +148,13 @@ namespace ZalmeRo.Tests
                 Assert.Contains("Mowing_X", screen);
                 Assert.Contains("Leaf_Blowing", screen);
                 Assert.Contains("Quote: $44.00 Price: $44.00", screen);
+
+                // With no server, Status tells so and shows no jobs.
+                session.Server.Stop();
+                session.Do("back", "answer Ok", "menu");
+                screen = session.Do("tap Status");
+                Assert.Contains("alert: Network failure", screen);
+                Assert.DoesNotContain(Maple1207, screen);
             }
         }
 
@@ -154,6 +175,12 @@ namespace ZalmeRo.Tests
                 Assert.Equal(0.008m, rates.servicePriceList.Single(r => r.job_service_type == "Mowing_X").area_price_rate_3[0].value);
                 Assert.Contains(providerInter.GetFrequentQuestionListByProvider("pat@example.com").value.frquentQuestionList,
                     q => q.question.english == "Can I give up a job?");
+
+                providerInter.RegisterGbSurveyor(new GbSurveyor { user_login = "sue@example.com" });
+                var surveyor = new GbSurveyor { user_login = "sue@example.com" };
+                surveyor.personal_info.name_first = "Sue";
+                Assert.Equal(HttpPostErrorCode.Success, providerInter.UpdateGbSurveyorProfile(surveyor).error_code);
+                Assert.Equal("Sue", session.Server.Store.Load<GbSurveyor>(ZalmeRoServer.Store.Surveyors, "sue@example.com").personal_info.name_first);
             }
         }
 
@@ -174,7 +201,13 @@ namespace ZalmeRo.Tests
                 Assert.Contains("/Images/after_1.jpg>", screen);
                 Assert.Contains("Price: $40.00", screen);
                 session.Do("tap o");
+                // A rating the server did not get keeps the page.
+                session.Server.Stop();
                 screen = session.Do("tap Rate The Work");
+                Assert.Contains("page: RateWorkPage", screen);
+                Assert.Contains("alert: Network failure", screen);
+                session.Server.Start();
+                screen = session.Do("answer OK", "tap Rate The Work");
                 Assert.Equal(5, Jobs(session).Single().team_leader.job_rating);
                 Assert.Contains("Your account has an outstanding balance of $40.00", screen);
 

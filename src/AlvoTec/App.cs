@@ -68,7 +68,7 @@ namespace AlvoTec{
                     var result = inter.GetGbLandPropertyByAddress(addr);
                     if (result.error_code == HttpPostErrorCode.Success)
                     {
-                        if (result != null)
+                        if (result.value != null)
                         {
                             PhoneDataSingletonCustomer.Instance.landPropertyGroup.landPropertyList.Add(result.value);
                         }

@@ -23,7 +23,14 @@ namespace AlvoTec
 		async void Button_TermsAndCondtions_Clicked(object sender, EventArgs e)
 		{
             GbServerInterface server_inter0 = new GbServerInterface();
-			var response0 = server_inter0.GetWebContentByString(PhoneDataSingletonCustomer.Instance.termsAndConditionsHtmlLink);
+			_button_TermsAndConditions.IsEnabled = false;
+			var response0 = await System.Threading.Tasks.Task.Run(() => server_inter0.GetWebContentByString(PhoneDataSingletonCustomer.Instance.termsAndConditionsHtmlLink));
+			_button_TermsAndConditions.IsEnabled = true;
+			if (response0.error_code != HttpPostErrorCode.Success)
+			{
+				await DisplayAlert("Network disconnected", "Please try again later", "Ok");
+				return;
+			}
 			var ttpage = new TermsAndConditionsPage();
 			ttpage.SetTermsText(response0.response_string);
 			await Navigation.PushAsync(ttpage);
@@ -121,7 +128,6 @@ namespace AlvoTec
                 }
                 var page = new CustomerPasswordResetPage();
                 page._user_login = _editorEmail.Text;
-                page._passcode = reset_customer.extra_value;
                 await Navigation.PushAsync(page);
             }
             else

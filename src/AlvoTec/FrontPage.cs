@@ -32,6 +32,7 @@ namespace AlvoTec
 		ScrollView _advertisement_scroll_view;
 		StackLayout _page_stackLayout;
 		volatile bool _isLoadDataFromServerRunning = false;
+		readonly object _loadDataFromServerLock = new object();
 		GbServicePricePlanGroup _servicePricePlanGroup = new GbServicePricePlanGroup();
 		GbCustomerInterface _serverInterface = new GbCustomerInterface();
 
@@ -40,6 +41,7 @@ namespace AlvoTec
 
 		volatile bool _timer_repeat;
 		volatile int _timer_thread_count;
+		int _timer_id;
 
 
 		public FrontPage(MenuPage menuPageLink)
@@ -227,18 +229,22 @@ namespace AlvoTec
 			// Pull-to-refresh and OnAppearing can both start a load. While one is running, later
 			// calls return at once instead of queueing. The flag is cleared only where this method
 			// returns, not by the GUI update it queues.
-			if (_isLoadDataFromServerRunning)
-				return;
+			lock (_loadDataFromServerLock)
+			{
+				if (_isLoadDataFromServerRunning)
+					return;
 
-			_isLoadDataFromServerRunning = true;
+				_isLoadDataFromServerRunning = true;
+			}
 			Device.BeginInvokeOnMainThread(() =>
 			{
 				//---------------------
 				_menuPageLink.Menu.IsEnabled = false;
 				_refreshView.IsRefreshing = true;
 			});
-			// The sync is repeated until it reports Success. Any other error code except the login
-			// and version cases, or any exception, goes straight into the next pass with no pause.
+			// One pass: any other error code than the login and version cases, or any exception,
+			// ends the load with a message, so a later refresh can try again.
+			bool loaded = false;
 			while (true)
 			{
 				try
@@ -285,7 +291,7 @@ namespace AlvoTec
 						return;
 					}
 					else if (verify_result.error_code != HttpPostErrorCode.Success)
-						continue;
+						break;
 
 					//---------------------
 					//Update firebase token to server
@@ -344,15 +350,24 @@ namespace AlvoTec
 					}
 
 					//No error. this process is done
+					loaded = true;
 					break;
 				}
 				catch (Exception)
 				{
-					//Repeat it until success
-					continue;
+					break;
 				}
 			}
 
+			if (!loaded)
+			{
+				Device.BeginInvokeOnMainThread(async () =>
+				{
+					_refreshView.IsRefreshing = false;
+					_menuPageLink.Menu.IsEnabled = true;
+					await DisplayAlert("Network disconnected", "Please try again later", "Ok");
+				});
+			}
 			_isLoadDataFromServerRunning = false;
 		}
 
@@ -703,6 +718,8 @@ namespace AlvoTec
 		void StartRotatingAdvertiseImages()
 		{
 			_timer_repeat = true;
+			// Only the newest timer goes on: one left from an earlier appearance stops at its tick.
+			int timer_id = ++_timer_id;
 			Device.StartTimer(TimeSpan.FromSeconds(3),
 				() =>
 				{
@@ -750,8 +767,8 @@ namespace AlvoTec
 					_timer_thread_count--;
 					// OnDisappearing sets _timer_repeat to false, so the timer ends on its next
 					// tick. OnAppearing calls CreatePage, which starts a new timer each time the
-					// page is shown.
-					return _timer_repeat; // True = Repeat again, False = Stop the timer
+					// page is shown, and that one replaces any earlier timer.
+					return _timer_repeat && timer_id == _timer_id; // True = Repeat again, False = Stop the timer
 
 				});
 		}

@@ -156,6 +156,7 @@ namespace AlvoTec
                     this._button.Text = this.jobServiceType.ToString().Replace("_", " ") + " " + text + "             ";
                     break;
                 case "WinPhone":
+                case Device.UWP:
                     this._button.Text = this.jobServiceType.ToString().Replace("_", " ") + " " + text;
                     break;
                 // On other platforms the button text is left unchanged.

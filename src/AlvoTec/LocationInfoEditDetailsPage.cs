@@ -135,6 +135,10 @@ namespace AlvoTec
                         return;
                     }
 
+                    // Kept to put back if the server does not take the change.
+                    var keptProperties = new List<GbLandProperty>(PhoneDataSingletonCustomer.Instance.landPropertyGroup.landPropertyList);
+                    var keptAddresses = new List<string>(PhoneDataSingletonCustomer.Instance.customer.landPropertySafeAddressList);
+
                     // Walks the property list by index and removes every property whose safe
                     // address matches, not only the first. After a Remove the following item
                     // shifts into slot i, so i-- makes the loop look at that slot again instead of
@@ -167,12 +171,14 @@ namespace AlvoTec
 
                     // The whole property group, with the matching property now gone, is sent for
                     // this user login. The local lists above are already edited before this call
-                    // is made.
+                    // is made, and are put back when it fails.
                     ObjectResult<GbLandPropertyGroup> result1 = customerInter.UpdateGbCustomerLandPropertyList(PhoneDataSingletonCustomer.Instance.customer.user_login,
                         PhoneDataSingletonCustomer.Instance.landPropertyGroup);
 
                     if (result1.error_code != HttpPostErrorCode.Success)
                     {
+                        PhoneDataSingletonCustomer.Instance.landPropertyGroup.landPropertyList = keptProperties;
+                        PhoneDataSingletonCustomer.Instance.customer.landPropertySafeAddressList = keptAddresses;
                         await DisplayAlert("Network failure", "Please make connections to internet, and try again", "OK");
                         return;
                     }
@@ -181,15 +187,18 @@ namespace AlvoTec
                     // reported as a network failure.
                     if ( result1.value == null)
                     {
+                        PhoneDataSingletonCustomer.Instance.landPropertyGroup.landPropertyList = keptProperties;
+                        PhoneDataSingletonCustomer.Instance.customer.landPropertySafeAddressList = keptAddresses;
                         await DisplayAlert("Network failure", "Please make connections to internet, and try again", "OK");
                         return;
                     }
 
                     // The customer record is reloaded from the server after the update, and only
                     // then written to the XML file, so the saved file holds the server's copy of
-                    // the address list.
+                    // the address list. A failed reload keeps the local copy.
                     ObjectResult<GbCustomer> r = customerInter.GetGbCustomerById(PhoneDataSingletonCustomer.Instance.customer.user_login);
-                    PhoneDataSingletonCustomer.Instance.customer = r.value;
+                    if (r.error_code == HttpPostErrorCode.Success)
+                        PhoneDataSingletonCustomer.Instance.customer = r.value;
 
                     PhoneDataSingletonCustomer.Instance.WriteXmlFile();
 
@@ -474,7 +483,8 @@ namespace AlvoTec
             // Same order as after a removal: reload the customer, write the XML file, clear the
             // edit copy, then return to the root page.
             ObjectResult<GbCustomer> result1 = customerInter.GetGbCustomerById(PhoneDataSingletonCustomer.Instance.customer.user_login);
-            PhoneDataSingletonCustomer.Instance.customer = result1.value;
+            if (result1.error_code == HttpPostErrorCode.Success)
+                PhoneDataSingletonCustomer.Instance.customer = result1.value;
             PhoneDataSingletonCustomer.Instance.WriteXmlFile();
 
             PhoneDataSingletonCustomer.Instance.editLandPropertyCopy = null;

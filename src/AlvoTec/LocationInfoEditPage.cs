@@ -329,8 +329,10 @@ namespace AlvoTec
                 }
 
                 // Cleared only after the loop exits, so TextChanged starts no second worker while
-                // this one is still querying.
+                // this one is still querying. Text typed after the last check starts a new pass.
                 _isGettingPlaces = false;
+                if (_addressEnteredTextQuerying != _addressEnteredTextLatest)
+                    _editorAddress_TextChanged_Thread();
             }
         }
         //*******************************************************************************
@@ -491,6 +493,14 @@ namespace AlvoTec
                         PhoneDataSingletonCustomer.Instance.editLandPropertyCopy.job_driveway_boundary.Clear();
                     });
                 }
+                else
+                {
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        _activityBusy.IsRunning = false;
+                        FormsSystemTools.ToastMessage("The location was not found.", true);
+                    });
+                }
             }
             catch (AggregateException ex)
             {
@@ -508,9 +518,8 @@ namespace AlvoTec
             }
             catch (Exception ex)
             {
-                // This message also reads InnerException, which is null for most direct
-                // exceptions.
-                string errMsg = ex.Message + ex.InnerException.Message;
+                // Most direct exceptions have no InnerException, so only its message is added.
+                string errMsg = ex.Message + ex.InnerException?.Message;
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     //----------------------

@@ -277,15 +277,16 @@ namespace AlvoTec
                 };
                 _map.Pins.Add(pin);
             }
-            // These mowing separators and the one below are appended to the end of the list each
-            // time CreatePage runs.
-            if (_jobServiceTypeSelected == EnumJobServiceType.Mowing_X || _jobServiceTypeSelected == EnumJobServiceType.Lawn_Mowing)
+            // These mowing separators and the one below are appended to the end of the list the
+            // first time CreatePage runs, before Content is set.
+            if (Content == null && (_jobServiceTypeSelected == EnumJobServiceType.Mowing_X || _jobServiceTypeSelected == EnumJobServiceType.Lawn_Mowing))
             {
                 content_list_stackLayout.Children.Add(FormsSystemTools.CreateSeperatorInFormViewVertical(5, Color.White));
                 content_list_stackLayout.Children.Add(FormsSystemTools.CreateSeperatorInFormViewVertical(1));
             }
 
-            content_list_stackLayout.Children.Add(FormsSystemTools.CreateSeperatorInFormViewVertical(1));
+            if (Content == null)
+                content_list_stackLayout.Children.Add(FormsSystemTools.CreateSeperatorInFormViewVertical(1));
             // This runs before the labels are filled, so the neighbour rows are placed after the
             // separators added above.
             LoadDataFromServer();
@@ -305,17 +306,26 @@ namespace AlvoTec
             _buttonOrder2.Text                      = _servicePrice.quote_by_height_2[1].unit + " " + _servicePrice.quote_by_height_2[1].value.ToString("$0.00");
 
             // When both height options share a unit, the second button is dropped and only the
-            // first option can be ordered.
+            // first option can be ordered; a later quote with two units puts it back.
             if (_servicePrice.quote_by_height_2[1].unit == _servicePrice.quote_by_height_2[0].unit)
             {
                 content_list_stackLayout.Children.Remove(_buttonOrder2);
             }
-            // A price of zero or less disables both buttons. ButtonOrder_Clicked checks the same
-            // condition again.
+            else if (!content_list_stackLayout.Children.Contains(_buttonOrder2))
+            {
+                content_list_stackLayout.Children.Insert(content_list_stackLayout.Children.IndexOf(_buttonOrder) + 1, _buttonOrder2);
+            }
+            // A price of zero or less disables both buttons, and a later positive price enables
+            // them again. ButtonOrder_Clicked checks the same condition again.
             if (_servicePrice.price_in_dollar <= decimal.Zero)
             {
                 _buttonOrder.IsEnabled              = false;
                 _buttonOrder2.IsEnabled             = false;
+            }
+            else
+            {
+                _buttonOrder.IsEnabled              = true;
+                _buttonOrder2.IsEnabled             = true;
             }
 
             // Content is assigned only once the labels hold real data, so the placeholder texts
@@ -502,6 +512,11 @@ namespace AlvoTec
             var objectResultCreditCard              = customerInter.GetCreditCardEntryByCustomerId(PhoneDataSingletonCustomer.Instance.customer.user_login);
             var creditCardEntry                     = objectResultCreditCard.value;
             var err_code                            = objectResultCreditCard.error_code;
+            if (err_code != HttpPostErrorCode.Success)
+            {
+                await DisplayAlert("Error", "An error occured, please try it again later", "OK");
+                return;
+            }
             // A missing Stripe token or an empty last-4 value sends the customer to the payment
             // page instead of ordering, and no job is created.
             if (creditCardEntry.stripeCreditcardTokenId == null || creditCardEntry.creditCardNumberLast4Digits == "")
@@ -527,6 +542,11 @@ namespace AlvoTec
             var objectPayment                       = customerInter.ValidateAccountBalanceByCustomerId(PhoneDataSingletonCustomer.Instance.customer.user_login);
             var accoutBalance                       = objectPayment.value;
             var err_code2                           = objectPayment.error_code;
+            if (err_code2 != HttpPostErrorCode.Success)
+            {
+                await DisplayAlert("Error", "An error occured, please try it again later", "OK");
+                return;
+            }
             // Any positive balance ends the order attempt here, even after a successful payment,
             // so the customer has to tap an order button again to create the job.
             if (accoutBalance.amount > decimal.Zero)

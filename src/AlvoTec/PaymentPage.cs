@@ -400,6 +400,12 @@ namespace AlvoTec
                 var value = objectResult.value;
 
                 var errorCode = objectResult.error_code;
+                // A card entry the server did not keep is told, and the page stays open.
+                if (errorCode != HttpPostErrorCode.Success)
+                {
+                    await DisplayAlert("Network failure", "Please make connections to internet, and try again", "OK");
+                    return;
+                }
             }
 
             await Navigation.PopModalAsync();
@@ -416,7 +422,9 @@ namespace AlvoTec
         {
             base.OnAppearing();
 
-            CreatePage();
+            // Built the first time only, so partly typed card data stays when the page reappears.
+            if (Content == null)
+                CreatePage();
         }
         protected override void OnDisappearing()
         {

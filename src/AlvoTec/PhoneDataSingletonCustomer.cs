@@ -112,7 +112,7 @@ namespace AlvoTec
         #region zalmero_customer_file
         public bool ReadXmlFileOnce()
         {
-            bool b = false;
+            bool b = customer != null;
             if (customer == null)
             {
                 b = ReadXmlFile();

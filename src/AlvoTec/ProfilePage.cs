@@ -12,8 +12,8 @@ using Xamarin.Forms;
 namespace AlvoTec
 {
     /// <summary>
-    /// Profile editor shown modally. It fills its fields from PhoneDataSingletonCustomer each time
-    /// it appears, and on Save it sends the changes, reloads the customer from the server and
+    /// Profile editor shown modally. It fills its fields from PhoneDataSingletonCustomer when it
+    /// first appears, and on Save it sends the changes, reloads the customer from the server and
     /// writes it to the local file.
     /// </summary>
     public class ProfilePage : ContentPage
@@ -262,9 +262,16 @@ namespace AlvoTec
         async void _button_TermsAndConditions_Clicked(object sender, EventArgs e)
         {
             var gbserver = new GbServerInterface();
-            // The page waits for this call to return before it opens the text page. Its
+            // The call runs off the main thread, and the text page opens once it returns. Its
             // response_string is shown as the page text.
-            Com.Fenretix.HttpPostResult hspr= gbserver.GetWebContentByString(PhoneDataSingletonCustomer.Instance.termsAndConditionsHtmlLink);
+            ((Button)sender).IsEnabled = false;
+            Com.Fenretix.HttpPostResult hspr = await System.Threading.Tasks.Task.Run(() => gbserver.GetWebContentByString(PhoneDataSingletonCustomer.Instance.termsAndConditionsHtmlLink));
+            ((Button)sender).IsEnabled = true;
+            if (hspr.error_code != Com.Fenretix.HttpPostErrorCode.Success)
+            {
+                await DisplayAlert("Network disconnected", "Please try again later", "Ok");
+                return;
+            }
 
             var tacPage = new TermsAndConditionsPage();
             tacPage.SetTermsText(hspr.response_string);
@@ -276,7 +283,14 @@ namespace AlvoTec
             var gbserver = new GbServerInterface();
             // Same flow as the terms button, but with the privacy link. The content is shown in
             // the same page type.
-            Com.Fenretix.HttpPostResult hspr = gbserver.GetWebContentByString(PhoneDataSingletonCustomer.Instance.privacyPolicyHtmlLink);
+            ((Button)sender).IsEnabled = false;
+            Com.Fenretix.HttpPostResult hspr = await System.Threading.Tasks.Task.Run(() => gbserver.GetWebContentByString(PhoneDataSingletonCustomer.Instance.privacyPolicyHtmlLink));
+            ((Button)sender).IsEnabled = true;
+            if (hspr.error_code != Com.Fenretix.HttpPostErrorCode.Success)
+            {
+                await DisplayAlert("Network disconnected", "Please try again later", "Ok");
+                return;
+            }
 
             var tacPage = new TermsAndConditionsPage();
             tacPage.SetTermsText(hspr.response_string);
@@ -310,9 +324,15 @@ namespace AlvoTec
             var dr = server.UpdateGbCustomerProfile(PhoneDataSingletonCustomer.Instance.customer);
             var b = dr.value;
             var _error_code = dr.error_code;
+            // A failed update keeps the page open with the edits, so the user can retry.
+            if (_error_code != Com.Fenretix.HttpPostErrorCode.Success)
+            {
+                await DisplayAlert("Network failure", "Please make connections to internet, and try again", "OK");
+                ((Button)sender).IsEnabled = true;
+                return;
+            }
 
-            // Success is decided only by whether reloading the profile by login returns a
-            // customer. The update result above plays no part in that decision.
+            // After the update, reloading the profile by login must return a customer.
             var dr1 = server.GetGbCustomerById(PhoneDataSingletonCustomer.Instance.customer.user_login);
             GbCustomer oOut = dr1.value;
             var _error_code1 = dr1.error_code;
@@ -388,10 +408,10 @@ namespace AlvoTec
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            // The whole layout is rebuilt every time the page appears, including on return from
-            // the terms or privacy page. Because the fields are refilled from the stored customer,
-            // unsaved edits are replaced by the stored values at that point.
-            CreatePage();
+            // The layout is built and filled from the stored customer the first time the page
+            // appears only, so unsaved edits stay on return from the terms or privacy page.
+            if (Content == null)
+                CreatePage();
         }
 
         protected override void OnDisappearing()

@@ -215,8 +215,7 @@ namespace AlvoTec
         /// </summary>
         private void CreatePage()
         {            
-            // The error code is read but not checked. landProperty is dereferenced on the next
-            // statements whatever the result.
+            // When the lookup fails, the job's own safe address stands in for the full address.
             var res0 = _customerInter.GetGbLandPropertyByAddress(_jobStatusLink.landPropertySafeAddress);
             var landProperty = res0.value;
             var errCode = res0.error_code;
@@ -224,7 +223,7 @@ namespace AlvoTec
             // The first line is the full address. Underscores in the service type enum name become
             // spaces, and the completion time is formatted like "06/14/2024 3PM", with the hour
             // only and no minutes.
-            _labelTitle.Text = landProperty.location.address_full + "\n" +
+            _labelTitle.Text = (errCode == Com.Fenretix.HttpPostErrorCode.Success ? landProperty.location.address_full : _jobStatusLink.landPropertySafeAddress.Replace("_", " ")) + "\n" +
                                _jobStatusLink.jobServiceType.ToString().Replace("_", " ") + "  " +
                                _jobStatusLink.team_leader.job_completed_time.ToString("MM/dd/yyyy htt");
 
@@ -242,7 +241,7 @@ namespace AlvoTec
         }
         /// <summary>
         /// Sends only the identifying fields plus the rating, not the whole job status, then closes
-        /// the modal page.
+        /// the modal page once the server has it.
         /// </summary>
         private async void ButtonCloseJob_Clicked(object sender, EventArgs e)
         {
@@ -266,11 +265,15 @@ namespace AlvoTec
                 break;
             }
 
-            // The result and error code are captured but not inspected; the page closes
-            // regardless.
+            // A failed upload is told and the page stays open, so the rating can be sent again.
             var res4 = _customerInter.RateTheJob(PhoneDataSingletonCustomer.Instance.customer.user_login, tmpJobStatus);
             var uploadRes = res4.value;
             var uploadErrorCode = res4.error_code;
+            if (uploadErrorCode != Com.Fenretix.HttpPostErrorCode.Success)
+            {
+                await DisplayAlert("Network failure", "Please make connections to internet, and try again", "OK");
+                return;
+            }
 
             await Navigation.PopModalAsync(true);
         }

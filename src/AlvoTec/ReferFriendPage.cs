@@ -223,13 +223,12 @@ namespace AlvoTec
             switch (Device.RuntimePlatform)
             {
             case Device.Android:
-                // The body is inserted without URI escaping. Spaces, CRLFs and the '?' or '&' in
-                // the links can therefore change how System.Uri and the mail app parse it.
-                Device.OpenUri (new System.Uri (string.Format ("mailto:{0}?body={1}", emailAddress, emailBody)));
+                // The body is URI-escaped, so its spaces, CRLFs and the '?' or '&' in the links
+                // reach the mail app as they are.
+                Device.OpenUri (new System.Uri (string.Format ("mailto:{0}?body={1}", emailAddress, System.Uri.EscapeDataString(emailBody))));
                 break;
             case Device.iOS:
-                // On iOS the body follows '&' instead of '?'.
-                Device.OpenUri (new System.Uri (string.Format ("mailto:{0}&body={1}", emailAddress, emailBody)));
+                Device.OpenUri (new System.Uri (string.Format ("mailto:{0}?body={1}", emailAddress, System.Uri.EscapeDataString(emailBody))));
                 break;
             case "WinPhone":
                 break;

@@ -272,7 +272,10 @@ namespace AlvoTec
                     await DisplayAlert("Not found", "Geocoder returns no results", "Close");
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                await DisplayAlert("Not found", ex.Message, "Close");
+            }
         }
 
         private void ButtonMapType_Clicked(object sender, EventArgs e)

@@ -59,6 +59,12 @@ namespace AlvoTec
             var resultJsonDeserialized = (_gbCustomerInterface.GetJobStatusListByCustomerId(PhoneDataSingletonCustomer.Instance.customer.user_login));
             GbJobStatusGroup gbJobStatusGroup = resultJsonDeserialized.value;
             HttpPostErrorCode error_code = resultJsonDeserialized.error_code;
+            // A failed fetch is told, and the page shows no jobs, only its Close button.
+            if (error_code != HttpPostErrorCode.Success)
+            {
+                DisplayAlert("Network failure", "Please make connections to internet, and try again", "OK");
+                gbJobStatusGroup = new GbJobStatusGroup();
+            }
 
             ScrollView outerLayout = new ScrollView();
 
@@ -187,6 +193,8 @@ namespace AlvoTec
                             error_code = result2.error_code;
 
                             GbProvider gbProvider = result2.value;
+                            // Without the provider, this job keeps its default pictures and "More Info".
+                            if (error_code != HttpPostErrorCode.Success) continue;
 
                             picProvider0.ImageUrl = _gbCustomerInterface.CreateFullImageUri(gbProvider.face_image_link);
                             picProvider2.ImageUrl = _gbCustomerInterface.CreateFullImageUri(gbProvider.truck_image_link);

@@ -62,8 +62,8 @@ namespace AlvoTec
             _titleBar.BtnLeft.Source = Device.OnPlatform("icon.png", "icon.png", "Assets/Icon/Icon.png");
             _titleBar.BtnRightRight.BackgroundColor = Color.Transparent;
             _titleBar.BtnRightRight.Source = Device.OnPlatform("menu_3dots.png", "menu_3dots.png", "Assets/Icon/menu_3dots.png");
-            // Uses _jobStatus, which is null until CreatePage runs and stays null if the status
-            // lookup returns nothing, so the status checks here depend on that load.
+            // Uses _jobStatus, which is null until CreatePage loads a status; the button is shown
+            // only once a status is loaded.
             _titleBar.BtnRightRight.Clicked += async (s, e) =>
             {
                 // Accepted, OnTheWay and Started orders are refused outright; every other status
@@ -85,15 +85,21 @@ namespace AlvoTec
                             var answer = await this.DisplayAlert("Cancel the order?", "Are you sure to cancel the pending order? Scheduled work for today can't be canceled", "Yes", "No");
                             if (answer == true)
                             {
-                                // The page is dismissed before the cancel call, so the error alert
-                                // below is raised on a page that is no longer shown.
-                                await this.Navigation.PopModalAsync();
-                                // Runs synchronously through .value on the UI thread.
+                                // Runs synchronously through .value on the UI thread, before the
+                                // page is dismissed, so a refusal is told on this page.
                                 var result = new TelbeDex.GbCustomerInterface().CancelJobSchedule(PhoneDataSingletonCustomer.Instance.customer.user_login, _jobStatus).value;
                                 // An empty localized error message is the success signal.
-                                if (result.error_message.GetLocaleString() != "")
+                                if (result == null)
+                                {
+                                    await this.DisplayAlert("Network failure", "Please make connections to internet, and try again", "OK");
+                                }
+                                else if (result.error_message.GetLocaleString() != "")
                                 {
                                     await this.DisplayAlert("Error", result.error_message.GetLocaleString(), "OK");
+                                }
+                                else
+                                {
+                                    await this.Navigation.PopModalAsync();
                                 }
                             }
                         }
@@ -259,13 +265,14 @@ namespace AlvoTec
         {
             var gb_if = new TelbeDex.GbCustomerInterface();
             var jobResult = gb_if.GetGbJobStatusByServiceOrder(_serviceOrderReference);
-            _jobStatus = jobResult.value;
 
-            // Without a status, Content is never assigned and the page shows nothing.
-            if (_jobStatus == null)
+            // Without a status, Content is never assigned and the page shows nothing; a page
+            // already shown keeps the status its content was built from.
+            if (jobResult.value == null)
             {
                 return;
             }
+            _jobStatus = jobResult.value;
             // Stored addresses use underscores in place of spaces.
             labelAddress.Text = _jobStatus.landPropertySafeAddress.Replace("_", " ");
             labelJobType.Text = _jobStatus.jobServiceType.ToString();

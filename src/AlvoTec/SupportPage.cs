@@ -42,10 +42,12 @@ namespace AlvoTec
                 this.Padding = new Thickness(0, Device.OnPlatform(20,0,0), 0, 0);
 
             // The question list is fetched synchronously inside the constructor, so the page is
-            // not built until this call returns. The error code is read but never acted on.
+            // not built until this call returns. A failed fetch leaves the list empty.
             Com.Fenretix.ObjectResult<TelbeDex.GbQuestionAnswerGroup> objResult = customerInter.GetFrequentQuestionListByCustomer(PhoneDataSingletonCustomer.Instance.customer.user_login);
             _frequentQuestionList = objResult.value;
             Com.Fenretix.HttpPostErrorCode errorCode = objResult.error_code;
+            if (errorCode != Com.Fenretix.HttpPostErrorCode.Success)
+                _frequentQuestionList = new TelbeDex.GbQuestionAnswerGroup();
 
             ScrollView _scrollView;
 
@@ -69,22 +71,23 @@ namespace AlvoTec
                 TextColor = Color.Black,
                 Margin = new Thickness(20, 18, 20, 0)
             };
-            // The initial text "Message" is real content, not a placeholder. Because of that, the
-            // blank check in SendContactMe passes if the user sends without editing it.
+            // "Message" is a placeholder, so the blank check in SendContactMe stops a send without
+            // a message.
             editorNewMessage = new GrowingEditor()
             {
-                Text = "Message",
+                Text = "",
+                Placeholder = "Message",
                 VerticalOptions = LayoutOptions.StartAndExpand,
                 BackgroundColor = Color.Snow,
                 FontSize = 22,
                 TextColor = Color.Black,
                 Margin = new Thickness(5,5)
             };
-            // Only the English text includes the phone number. The Spanish text ends without it.
+            // Both texts include the phone number.
             Com.Fenretix.LocaleString localstring_callmeat = new Com.Fenretix.LocaleString()
             {
                 english = "Call Me At " + PhoneDataSingletonCustomer.Instance.customer.personal_info.phone_number,
-                spanish = "Llámame a",
+                spanish = "Llámame a " + PhoneDataSingletonCustomer.Instance.customer.personal_info.phone_number,
             };
             buttonCallMeAt = new Button()
             {
@@ -96,12 +99,11 @@ namespace AlvoTec
                 Margin = new Thickness(2, 5),
             };
             buttonCallMeAt.Clicked += ButtonCallMeAt_Clicked;
-            // Only the English text includes the login used as the email address. The Spanish text
-            // ends without it.
+            // Both texts include the login used as the email address.
             Com.Fenretix.LocaleString localstring_emailmeto = new Com.Fenretix.LocaleString()
             {
                 english = "Email me to " + PhoneDataSingletonCustomer.Instance.customer.user_login,
-                spanish = "Enviarme un correo electrónico a",
+                spanish = "Enviarme un correo electrónico a " + PhoneDataSingletonCustomer.Instance.customer.user_login,
             };
             buttonEmailMeTo = new Button()
             {

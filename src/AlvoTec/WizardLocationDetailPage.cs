@@ -31,9 +31,13 @@ namespace AlvoTec
 
             String toEmail = TelbeDex.SystemCrossTools.GetEmailSafeString(Com.Fenretix.EnumUserSpecialRole.Anonymous.ToString());
             // The update is sent under the email-safe form of the Anonymous role name, not the
-            // customer's login. The result is not checked, so the wizard moves on even if the
-            // update fails.
+            // customer's login. The wizard moves on only once the update is done.
             var resultUpdate = customerInter.UpdateLandProperty(toEmail, PhoneDataSingletonCustomer.Instance.editLandPropertyCopy);
+            if (resultUpdate.error_code != Com.Fenretix.HttpPostErrorCode.Success)
+            {
+                await DisplayAlert("Network failure", "Please make connections to internet, and try again", "OK");
+                return;
+            }
 
             WizardQuotePage newPage = new WizardQuotePage();
             await Navigation.PushAsync(newPage);

@@ -29,8 +29,10 @@ namespace AlvoTec
         /// pull-to-refresh; it keeps only one load loop running at a time.
         /// </summary>
         volatile bool _isLoadDataFromServerRunning;
+        readonly object _loadDataFromServerLock = new object();
         PullToRefreshLayout _refreshView;
         volatile bool _timer_repeat;
+        int _timer_id;
         /// <summary>
         /// Counts timer ticks in progress so an overlapping tick returns false and stops its own
         /// timer instead of scrolling twice.
@@ -214,22 +216,26 @@ namespace AlvoTec
         }
 
         /// <summary>
-        /// The guard is a plain check-then-set on a volatile field, so two threads arriving
-        /// together can both pass it.
+        /// The guard's check-then-set is done under a lock, so of two threads arriving together
+        /// only one passes it.
         /// </summary>
         private void LoadDataFromServer()
         {
-            if (_isLoadDataFromServerRunning)
-                return;
-            _isLoadDataFromServerRunning = true;
+            lock (_loadDataFromServerLock)
+            {
+                if (_isLoadDataFromServerRunning)
+                    return;
+                _isLoadDataFromServerRunning = true;
+            }
 
             Device.BeginInvokeOnMainThread(() =>
             {
                 _refreshView.IsRefreshing = true;
             });
 
-            // Retries with no delay or limit until one request and its UI posting get through
-            // without an exception. The loop ends only through the break after a successful pass.
+            // One pass: a failed request or an exception ends the load with a message, so a
+            // pull-to-refresh can try again.
+            bool loaded = false;
             while (true)
             {
                 try
@@ -241,12 +247,13 @@ namespace AlvoTec
                     requestGroup.servicePricePlanList.Add(requestPlan);
 
                     ObjectResult<GbServicePricePlanGroup> result = _serverInterface.GetPriceQuotePlanGroupForLocation(PhoneDataSingletonCustomer.Instance.customer.user_login, requestGroup);
-                    // Stored in a field because the main-thread lambda reads it later. A null
-                    // value here is caught and the loop tries again.
+                    if (result.error_code != HttpPostErrorCode.Success)
+                        break;
+                    // Stored in a field because the main-thread lambda reads it later.
                     _servicePricePlanGroup = result.value;
 
                     // Runs after this try block has already exited, so exceptions thrown while
-                    // building the rows are not caught by the retry loop.
+                    // building the rows are not caught here.
                     Device.BeginInvokeOnMainThread(() =>
                     {
                         Color rowColor = Color.Azure;
@@ -375,18 +382,25 @@ namespace AlvoTec
                                 break;
                         }
 
-                        // Cleared only in the success path. A failed request keeps the spinner
-                        // running while the loop retries.
+                        // Cleared here in the success path; a failed load clears it below.
                         _refreshView.IsRefreshing = false;
                     });
+                    loaded = true;
                 }
                 catch (Exception)
                 {
-                    continue;
                 }
                 break;
             }
 
+            if (!loaded)
+            {
+                Device.BeginInvokeOnMainThread(async () =>
+                {
+                    _refreshView.IsRefreshing = false;
+                    await DisplayAlert("Network disconnected", "Please try again later", "Ok");
+                });
+            }
             _isLoadDataFromServerRunning = false;
         }
 
@@ -402,6 +416,8 @@ namespace AlvoTec
         private void StartRotatingAdvertiseImages()
         {
             _timer_repeat = true;
+            // Only the newest timer goes on: one left from an earlier appearance stops at its tick.
+            int timer_id = ++_timer_id;
             // Device.StartTimer calls back on the main thread and repeats while the callback
             // returns true; returning _timer_repeat lets OnDisappearing stop it at the next tick.
             Device.StartTimer(TimeSpan.FromSeconds(3), () =>
@@ -433,7 +449,7 @@ namespace AlvoTec
                 });
 
                 _timer_thread_count--;
-                return _timer_repeat;
+                return _timer_repeat && timer_id == _timer_id;
             });
         }
 
@@ -450,8 +466,8 @@ namespace AlvoTec
         {
             base.OnDisappearing();
             GC.Collect();
-            // Any timer started earlier stops at its next tick. Reappearing within 3 seconds
-            // starts a second timer while the first is still running.
+            // Any timer started earlier stops at its next tick; reappearing within 3 seconds starts
+            // a new timer that replaces it.
             _timer_repeat = false;
         }
     }
